@@ -5,6 +5,7 @@ namespace MatchDayLive.Models
 {
     public class Team
     {
+        [Key]
         [Required(ErrorMessage = "Team Name is Required")]
         [StringLength(50, ErrorMessage = "Enter Valid lenghth Team Name")]
         public string TeamName { get; set; }

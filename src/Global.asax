@@ -1,0 +1,1 @@
+<%@ Application Inherits="MatchDayLive.MvcApplication" Language="C#" %>

@@ -1,0 +1,10 @@
+#!/usr/bin/env bash
+# Builds the site and serves it on http://127.0.0.1:8080 (nginx in front of fastcgi-mono-server4) until stopped.
+set -e
+cd "$(dirname "$0")"
+dotnet build src/MatchDayLive.csproj
+fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9000 &
+nginx -c "$PWD/nginx.conf" &
+trap 'kill $(jobs -p)' EXIT
+trap exit INT TERM
+wait
