@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Builds the site and serves it on http://127.0.0.1:8080 (nginx in front of fastcgi-mono-server4) until stopped.
+# Builds the site and serves it on http://127.0.0.1:8080 (nginx in front of fastcgi-mono-server4) until stopped;
+# given a command, runs it once the site answers, then stops.
 set -e
 cd "$(dirname "$0")"
 dotnet build src/MatchDayLive.csproj
@@ -7,4 +8,6 @@ fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9000 &
 nginx -c "$PWD/nginx.conf" &
 trap 'kill $(jobs -p)' EXIT
 trap exit INT TERM
-wait
+if [ $# = 0 ]; then wait; fi
+for i in $(seq 120); do curl -sf -o /dev/null 127.0.0.1:8080 && break; sleep 1; done
+"$@"

@@ -1,8 +1,7 @@
-// Stand-in for the Entity Framework 4.1-5 members that MatchDayLive calls: DbContext, DbSet<T> and
-// Entry(..).State. EF 5 is not served here, and EF 6 has no provider for a database that runs here
-// (../shared/STACK.md), so this hands the storage on to PostgreSQL through Npgsql. A set's table is named
-// after its property on the context, a column after each property of the entity, the key is the [Key] one.
-// Add, Remove and Modified wait for SaveChanges, as in EF. System.Data.EntityState is Mono's own.
+// Stand-in for the Entity Framework 5 members that the site calls: EF 5 is not served here, nor an EF 6 provider
+// for a database that runs here (shared/STACK.md). It stores in PostgreSQL through Npgsql: a set's table is named
+// after its property, the columns after the entity's properties, the key is the [Key] one. Add, Remove and
+// Modified wait for SaveChanges, as in EF.
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -16,34 +15,27 @@ namespace System.Data.Entity
     public class DbContext
     {
         readonly string connectionString;
-        readonly Dictionary<Type, string> tables = new Dictionary<Type, string>();
         readonly List<NpgsqlCommand> pending = new List<NpgsqlCommand>();
 
         public DbContext(string nameOrConnectionString)
         {
             connectionString = ConfigurationManager.ConnectionStrings[nameOrConnectionString.Replace("name=", "")].ConnectionString;
-            foreach (var p in GetType().GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)))
-            {
-                tables[p.PropertyType.GetGenericArguments()[0]] = p.Name;
-                p.SetValue(this, Activator.CreateInstance(p.PropertyType, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { this, p.Name }, null));
-            }
+            foreach (var p in GetType().GetProperties().Where(p => p.PropertyType.Name == "DbSet`1"))
+                p.SetValue(this, Activator.CreateInstance(p.PropertyType, this, p.Name));
         }
 
         public DbEntityEntry Entry(object entity)
         {
-            return new DbEntityEntry(this, entity);
+            var properties = entity.GetType().GetProperties();
+            var table = GetType().GetProperties().First(p => p.PropertyType.GetGenericArguments().Contains(entity.GetType())).Name;
+            return new DbEntityEntry { Modify = () => Queue("UPDATE " + table + " SET " + string.Join(", ", properties.Select((p, i) => p.Name + " = @p" + i))
+                + " WHERE " + Key(entity) + " = @p" + properties.Length, entity, properties.Concat(properties.Where(p => p.Name == Key(entity)))) };
         }
 
         public int SaveChanges()
         {
             using (var connection = Open())
-            {
-                foreach (var command in pending)
-                {
-                    command.Connection = connection;
-                    command.ExecuteNonQuery();
-                }
-            }
+                pending.ForEach(command => { command.Connection = connection; command.ExecuteNonQuery(); });
             int count = pending.Count;
             pending.Clear();
             return count;
@@ -56,12 +48,9 @@ namespace System.Data.Entity
             return connection;
         }
 
-        internal static PropertyInfo Key(Type type)
-        {
-            return type.GetProperties().First(p => p.IsDefined(typeof(KeyAttribute), false));
-        }
+        internal static string Key(object entity) => entity.GetType().GetProperties().First(p => p.IsDefined(typeof(KeyAttribute))).Name;
 
-        // Queues one parameterised statement; @p0.. are the values of the given properties, in order.
+        // @p0, @p1, ... are the values of the given properties of the entity.
         internal void Queue(string sql, object entity, IEnumerable<PropertyInfo> properties)
         {
             var command = new NpgsqlCommand(sql);
@@ -69,65 +58,51 @@ namespace System.Data.Entity
                 command.Parameters.AddWithValue("p" + command.Parameters.Count, p.GetValue(entity) ?? DBNull.Value);
             pending.Add(command);
         }
+    }
 
-        internal void QueueUpdate(object entity)
-        {
-            var type = entity.GetType();
-            var key = Key(type);
-            var columns = type.GetProperties().Where(p => p != key).ToList();
-            Queue("UPDATE " + tables[type] + " SET " + string.Join(", ", columns.Select((p, i) => p.Name + " = @p" + i))
-                + " WHERE " + key.Name + " = @p" + columns.Count, entity, columns.Concat(new[] { key }));
-        }
+    public class DbEntityEntry
+    {
+        internal Action Modify;
+
+        public EntityState State { set { if (value == EntityState.Modified) Modify(); } }
     }
 
     public class DbSet<T> : IEnumerable<T> where T : new()
     {
         readonly DbContext context;
-        readonly string table;
+        readonly string table, key = DbContext.Key(new T());
         readonly PropertyInfo[] properties = typeof(T).GetProperties();
 
-        internal DbSet(DbContext context, string table)
+        public DbSet(DbContext context, string table)
         {
             this.context = context;
             this.table = table;
         }
 
-        public T Add(T entity)
+        public void Add(T entity)
         {
             context.Queue("INSERT INTO " + table + " (" + string.Join(", ", properties.Select(p => p.Name)) + ") VALUES ("
                 + string.Join(", ", properties.Select((p, i) => "@p" + i)) + ")", entity, properties);
-            return entity;
         }
 
-        public T Remove(T entity)
+        public void Remove(T entity)
         {
-            var key = DbContext.Key(typeof(T));
-            context.Queue("DELETE FROM " + table + " WHERE " + key.Name + " = @p0", entity, new[] { key });
-            return entity;
+            context.Queue("DELETE FROM " + table + " WHERE " + key + " = @p0", entity, properties.Where(p => p.Name == key));
         }
 
-        public T Find(params object[] keyValues)
-        {
-            return Read(" WHERE " + DbContext.Key(typeof(T)).Name + " = @p0", keyValues[0]).FirstOrDefault();
-        }
+        public T Find(params object[] keyValues) => Read(" WHERE " + key + " = @p0", keyValues[0]).FirstOrDefault();
 
-        public IEnumerator<T> GetEnumerator()
-        {
-            return Read("", null).GetEnumerator();
-        }
+        public IEnumerator<T> GetEnumerator() => Read("", null).GetEnumerator();
 
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        List<T> Read(string where, object key)
+        List<T> Read(string where, object keyValue)
         {
             var rows = new List<T>();
             using (var connection = context.Open())
             using (var command = new NpgsqlCommand("SELECT * FROM " + table + where, connection))
             {
-                command.Parameters.AddWithValue("p0", key ?? DBNull.Value);
+                command.Parameters.AddWithValue("p0", keyValue ?? DBNull.Value);
                 using (var reader = command.ExecuteReader())
                     while (reader.Read())
                     {
@@ -138,30 +113,6 @@ namespace System.Data.Entity
                     }
             }
             return rows;
-        }
-    }
-
-    public class DbEntityEntry
-    {
-        readonly DbContext context;
-        readonly object entity;
-        EntityState state = EntityState.Unchanged;
-
-        internal DbEntityEntry(DbContext context, object entity)
-        {
-            this.context = context;
-            this.entity = entity;
-        }
-
-        public EntityState State
-        {
-            get { return state; }
-            set
-            {
-                state = value;
-                if (value == EntityState.Modified)
-                    context.QueueUpdate(entity);
-            }
         }
     }
 }

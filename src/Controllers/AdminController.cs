@@ -31,7 +31,7 @@ namespace MatchDayLive.Controllers
                 if (isValidFile(file))
                 {
                     string fileName = Path.GetFileName(file.FileName);
-                    file.SaveAs(Server.MapPath("~\\TeamsPictures\\" + fileName));
+                    file.SaveAs(Server.MapPath("~/TeamsPictures/" + fileName));
                     t.TeamPicture = fileName;
                     db.Teams.Add(t);
                     db.SaveChanges();
@@ -214,7 +214,7 @@ namespace MatchDayLive.Controllers
                  if (isValidFile(file))
                  {
                     string fileName = Path.GetFileName(file.FileName);
-                    file.SaveAs(Server.MapPath("~\\TeamsPictures\\" + fileName));
+                    file.SaveAs(Server.MapPath("~/TeamsPictures/" + fileName));
                     team.TeamPicture = fileName;
                     db.Entry(team).State = System.Data.EntityState.Modified;
                     db.SaveChanges();
