@@ -26,10 +26,12 @@ namespace System.Data.Entity
 
         public DbEntityEntry Entry(object entity)
         {
-            var properties = entity.GetType().GetProperties();
-            var table = GetType().GetProperties().First(p => p.PropertyType.GetGenericArguments().Contains(entity.GetType())).Name;
+            var type = entity.GetType();
+            var properties = type.GetProperties();
+            var key = Key(type);
+            var table = GetType().GetProperties().First(p => p.PropertyType.GetGenericArguments().Contains(type)).Name;
             return new DbEntityEntry { Modify = () => Queue("UPDATE " + table + " SET " + string.Join(", ", properties.Select((p, i) => p.Name + " = @p" + i))
-                + " WHERE " + Key(entity) + " = @p" + properties.Length, entity, properties.Concat(properties.Where(p => p.Name == Key(entity)))) };
+                + " WHERE " + key.Name + " = @p" + properties.Length, entity, properties.Concat(new[] { key })) };
         }
 
         public int SaveChanges()
@@ -48,7 +50,7 @@ namespace System.Data.Entity
             return connection;
         }
 
-        internal static string Key(object entity) => entity.GetType().GetProperties().First(p => p.IsDefined(typeof(KeyAttribute))).Name;
+        internal static PropertyInfo Key(Type type) => type.GetProperties().First(p => p.IsDefined(typeof(KeyAttribute)));
 
         // @p0, @p1, ... are the values of the given properties of the entity.
         internal void Queue(string sql, object entity, IEnumerable<PropertyInfo> properties)
@@ -70,8 +72,9 @@ namespace System.Data.Entity
     public class DbSet<T> : IEnumerable<T> where T : new()
     {
         readonly DbContext context;
-        readonly string table, key = DbContext.Key(new T());
+        readonly string table;
         readonly PropertyInfo[] properties = typeof(T).GetProperties();
+        readonly PropertyInfo key = DbContext.Key(typeof(T));
 
         public DbSet(DbContext context, string table)
         {
@@ -87,10 +90,10 @@ namespace System.Data.Entity
 
         public void Remove(T entity)
         {
-            context.Queue("DELETE FROM " + table + " WHERE " + key + " = @p0", entity, properties.Where(p => p.Name == key));
+            context.Queue("DELETE FROM " + table + " WHERE " + key.Name + " = @p0", entity, new[] { key });
         }
 
-        public T Find(params object[] keyValues) => Read(" WHERE " + key + " = @p0", keyValues[0]).FirstOrDefault();
+        public T Find(params object[] keyValues) => Read(" WHERE " + key.Name + " = @p0", keyValues[0]).FirstOrDefault();
 
         public IEnumerator<T> GetEnumerator() => Read("", null).GetEnumerator();
 
