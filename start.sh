@@ -1,6 +1,5 @@
 #!/usr/bin/env bash
-# Builds the site and serves it on http://127.0.0.1:8080 (nginx in front of fastcgi-mono-server4) until stopped;
-# given a command, runs it once the site answers, then stops.
+# Builds and serves the site on http://127.0.0.1:8080 until stopped; given a command, runs it once the site answers.
 set -e
 cd "$(dirname "$0")"
 dotnet build src/MatchDayLive.csproj

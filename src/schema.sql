@@ -1,19 +1,19 @@
 DROP TABLE IF EXISTS Teams;
 CREATE TABLE Teams (
-    TeamName varchar(50) PRIMARY KEY,
-    Password varchar(12) NOT NULL,
-    EmailId text NOT NULL,
-    City varchar(60) NOT NULL,
-    SecretQuestion varchar(90) NOT NULL,
-    SecretAnswer varchar(90) NOT NULL,
+    TeamName text PRIMARY KEY,
+    Password text,
+    EmailId text,
+    City text,
+    SecretQuestion text,
+    SecretAnswer text,
     MatchesPlayed int,
     MatchesWon int,
     MatchesLost int,
     MatchesDrawn int,
     TotalGoalsScored int,
     TotalGoalsConceded int,
-    TeamPicture text NOT NULL,
-    AccountType varchar(10)
+    TeamPicture text,
+    AccountType text
 );
 INSERT INTO Teams (TeamName, Password, EmailId, City, SecretQuestion, SecretAnswer, TeamPicture, AccountType)
 VALUES ('admin', 'admin', 'admin@matchdaylive.local', 'London', 'First club?', 'MatchDayLive', 'blank.png', 'admin');

@@ -1,7 +1,5 @@
-// Stand-in for the Entity Framework 5 members that the site calls: EF 5 is not served here, nor an EF 6 provider
-// for a database that runs here (shared/STACK.md). It stores in PostgreSQL through Npgsql: a set's table is named
-// after its property, the columns after the entity's properties, the key is the [Key] one. Add, Remove and
-// Modified wait for SaveChanges, as in EF.
+// Stand-in for the Entity Framework members that the site calls (none that works here is served), over PostgreSQL:
+// tables are named after the sets, columns after the properties; the key is [Key].
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -34,13 +32,11 @@ namespace System.Data.Entity
                 + " WHERE " + key.Name + " = @p" + properties.Length, entity, properties.Concat(new[] { key })) };
         }
 
-        public int SaveChanges()
+        public void SaveChanges()
         {
             using (var connection = Open())
                 pending.ForEach(command => { command.Connection = connection; command.ExecuteNonQuery(); });
-            int count = pending.Count;
             pending.Clear();
-            return count;
         }
 
         internal NpgsqlConnection Open()
@@ -93,7 +89,7 @@ namespace System.Data.Entity
             context.Queue("DELETE FROM " + table + " WHERE " + key.Name + " = @p0", entity, new[] { key });
         }
 
-        public T Find(params object[] keyValues) => Read(" WHERE " + key.Name + " = @p0", keyValues[0]).FirstOrDefault();
+        public T Find(object keyValue) => Read(" WHERE " + key.Name + " = @p0", keyValue).FirstOrDefault();
 
         public IEnumerator<T> GetEnumerator() => Read("", null).GetEnumerator();
 

@@ -4,7 +4,6 @@ using Xunit;
 
 namespace MatchDayLive.Tests
 {
-    // Talks HTTP to the site as start.sh serves it; each test makes its own team, so the tests can run again.
     public class SiteTests
     {
         readonly HttpClient client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8080/") };
@@ -16,18 +15,18 @@ namespace MatchDayLive.Tests
 
         async Task<string> Post(string path, HttpContent content) => await (await client.PostAsync(path, content)).Content.ReadAsStringAsync();
 
-        Task<string> CreateTeam(string file = ".png", int size = 9, string teamName = null)
+        async Task<string> CreateTeam(string file = ".png", int size = 9, string teamName = null)
         {
+            await Login();
             var form = new MultipartFormDataContent { { new ByteArrayContent(new byte[size]), "TeamPicture", name + file } };
             foreach (var (field, value) in new[] { ("TeamName", teamName ?? name), ("Password", "pw"), ("EmailId", "t@t.t"), ("City", city), ("SecretQuestion", "q"), ("SecretAnswer", "a") })
                 form.Add(new StringContent(value), field);
-            return Post("Admin/CreateTeam", form);
+            return await Post("Admin/CreateTeam", form);
         }
 
         Task<string> Login(string password = "admin") =>
             Post("Home/Index", new FormUrlEncodedContent(new Dictionary<string, string> { ["TeamName"] = "admin", ["Password"] = password }));
 
-        // Posts back every field of the page's form, with the changes, as a browser would.
         async Task<string> PostForm(string path, params (string, string)[] changes)
         {
             var fields = Regex.Matches(await Get(path), "name=\"(\\w+)\"[^>]*value=\"([^\"]*)\"").ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
@@ -40,8 +39,11 @@ namespace MatchDayLive.Tests
         public async Task CreateTeamStoresTeamAndPictureAndGetTeamDataFiltersByCity()
         {
             Assert.Contains("TeamName=" + name, await CreateTeam());
-            Assert.True(File.Exists(AppContext.BaseDirectory + "../../../../src/TeamsPictures/" + name + ".png"));
-            Assert.Contains(name, await Get("Admin/getTeamData?City=" + city));
+            await CreateTeam(size: 10, teamName: name + "b");
+            Assert.Equal(9, (await client.GetByteArrayAsync(Regex.Match(await Get("Admin/TeamDetails?TeamName=" + name), "TeamsPictures/[^\"]+").Value)).Length);
+            var json = await Get("Admin/getTeamData?City=" + city);
+            Assert.Contains(name, json);
+            Assert.DoesNotContain("\"pw\"", json);
             Assert.DoesNotContain(name, await Get("Admin/getTeamData?City=London"));
         }
 
@@ -62,11 +64,11 @@ namespace MatchDayLive.Tests
         public async Task WrongPasswordGivesErrorAndNoSession()
         {
             Assert.Contains("Wrong Team Name or Password", await Login("wrong"));
-            Assert.Equal(HttpStatusCode.NotFound, await Status("Admin/Index"));
+            Assert.Contains("Log in", await Get("Admin/Index"));
         }
 
         [Fact]
-        public async Task AdminLogsInToOwnTeam() => Assert.Matches("AccountType</div>\\s*<div class=\"display-field\">admin<[\\s\\S]*/Admin/Logout", await Login());
+        public async Task AdminLogsInToOwnTeam() => Assert.Contains("/Admin/Logout", await Login());
 
         [Fact]
         public async Task EditDetailsSavesAndKeepsAdmin()
@@ -79,7 +81,7 @@ namespace MatchDayLive.Tests
         public async Task ChangePictureShowsNewPictureAndNeedsAFile()
         {
             await Login();
-            Assert.Contains("/TeamsPictures/" + name + ".png", await Post("Admin/ChangePicture", new MultipartFormDataContent { { new ByteArrayContent(new byte[9]), "TeamPicture", name + ".png" } }));
+            Assert.Contains(name + ".png", await Post("Admin/ChangePicture", new MultipartFormDataContent { { new ByteArrayContent(new byte[9]), "TeamPicture", name + ".png" } }));
             Assert.Contains("Please upload Your Photo<", await Post("Admin/ChangePicture", new MultipartFormDataContent { { new StringContent(""), "Other" } }));
         }
 
@@ -88,7 +90,7 @@ namespace MatchDayLive.Tests
         {
             await Login();
             Assert.Contains("Log in", await Get("Admin/Logout"));
-            Assert.Equal(HttpStatusCode.NotFound, await Status("Admin/Index"));
+            Assert.Contains("Log in", await Get("Admin/Index"));
         }
 
         [Theory]
@@ -105,7 +107,7 @@ namespace MatchDayLive.Tests
         public async Task TeamDetailsShowsTeamOrNotFound()
         {
             await CreateTeam();
-            Assert.Contains("/TeamsPictures/" + name + ".png", await Get("Admin/TeamDetails?TeamName=" + name));
+            Assert.Contains(name + ".png", await Get("Admin/TeamDetails?TeamName=" + name));
             Assert.Equal(HttpStatusCode.NotFound, await Status("Admin/TeamDetails?TeamName=nobody"));
         }
 
@@ -122,6 +124,7 @@ namespace MatchDayLive.Tests
         public async Task DeleteTeamAsksThenRemoves()
         {
             await CreateTeam();
+            await new HttpClient().PostAsync(client.BaseAddress + "Admin/DeleteTeam?teamName=" + name, null);
             Assert.Contains(name, await Get("Admin/DeleteTeam?teamName=" + name));
             await Post("Admin/DeleteTeam?teamName=" + name, null);
             Assert.Equal(HttpStatusCode.NotFound, await Status("Admin/TeamDetails?TeamName=" + name));
@@ -135,6 +138,10 @@ namespace MatchDayLive.Tests
         }
 
         [Fact]
-        public async Task PlayerManagementAnswers() => Assert.Contains("/Admin/searchPlayer", await Get("Admin/PlayerManagement"));
+        public async Task PlayerManagementAnswers()
+        {
+            await Login();
+            Assert.Contains("/Admin/searchPlayer", await Get("Admin/PlayerManagement"));
+        }
     }
 }

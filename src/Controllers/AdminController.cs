@@ -11,6 +11,15 @@ namespace MatchDayLive.Controllers
     public class AdminController : Controller
     {
 
+        // Only a logged-in admin may use the admin actions
+        protected override void OnAuthorization(AuthorizationContext filterContext)
+        {
+            if (Session["User"] == null)
+            {
+                filterContext.Result = RedirectToAction("Index", "Home");
+            }
+        }
+
         // Action to craete team
         public ActionResult CreateTeam()
         {
@@ -30,7 +39,7 @@ namespace MatchDayLive.Controllers
 
                 if (isValidFile(file))
                 {
-                    string fileName = Path.GetFileName(file.FileName);
+                    string fileName = Guid.NewGuid() + "-" + Path.GetFileName(file.FileName);
                     file.SaveAs(Server.MapPath("~/TeamsPictures/" + fileName));
                     t.TeamPicture = fileName;
                     db.Teams.Add(t);
@@ -122,14 +131,16 @@ namespace MatchDayLive.Controllers
         {
             List<Team> team;
             var city = Request["City"];
-            if(city != "")
+            if(!string.IsNullOrEmpty(city))
             {
                 team = db.Teams.Where(x => x.AccountType.Equals("user") && x.City.Equals(city)).Select(x => x).ToList();
+                team.ForEach(x => x.Password = x.SecretAnswer = null);
                 return Json(team, JsonRequestBehavior.AllowGet);
             }
             else 
             {
                 team = db.Teams.Where(x => x.AccountType.Equals("user")).Select(x => x).ToList();
+                team.ForEach(x => x.Password = x.SecretAnswer = null);
             }
             return Json(team, JsonRequestBehavior.AllowGet);
         }
@@ -161,6 +172,10 @@ namespace MatchDayLive.Controllers
         public ActionResult DeleteConfirmed(string teamName)
         {
             Team team = db.Teams.Find(teamName);
+            if (team == null)
+            {
+                return HttpNotFound();
+            }
             db.Teams.Remove(team);
             db.SaveChanges();
             return RedirectToAction("TeamManagement");
@@ -213,7 +228,7 @@ namespace MatchDayLive.Controllers
                 HttpPostedFileBase file = Request.Files[i];
                  if (isValidFile(file))
                  {
-                    string fileName = Path.GetFileName(file.FileName);
+                    string fileName = Guid.NewGuid() + "-" + Path.GetFileName(file.FileName);
                     file.SaveAs(Server.MapPath("~/TeamsPictures/" + fileName));
                     team.TeamPicture = fileName;
                     db.Entry(team).State = System.Data.EntityState.Modified;
