@@ -134,13 +134,11 @@ namespace MatchDayLive.Controllers
             if(!string.IsNullOrEmpty(city))
             {
                 team = db.Teams.Where(x => x.AccountType.Equals("user") && x.City.Equals(city)).Select(x => x).ToList();
-                team.ForEach(x => x.Password = x.SecretAnswer = null);
                 return Json(team, JsonRequestBehavior.AllowGet);
             }
             else 
             {
                 team = db.Teams.Where(x => x.AccountType.Equals("user")).Select(x => x).ToList();
-                team.ForEach(x => x.Password = x.SecretAnswer = null);
             }
             return Json(team, JsonRequestBehavior.AllowGet);
         }

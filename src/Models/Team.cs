@@ -1,5 +1,6 @@
 using System.Web;
 using System.ComponentModel.DataAnnotations;
+using System.Web.Script.Serialization;
 
 namespace MatchDayLive.Models
 {
@@ -14,6 +15,7 @@ namespace MatchDayLive.Models
         /// StringLength here caps the maximum only, so 12 characters is still accepted and an empty
         /// value is rejected by Required instead.
         /// </summary>
+        [ScriptIgnore]
         [Required(ErrorMessage = "Password is Required")]
         [StringLength(12, ErrorMessage = "Password should be less than 12 characters")]
         public string Password { get; set; }
@@ -35,6 +37,7 @@ namespace MatchDayLive.Models
         [Required(ErrorMessage = "Secret Question is Required")]
         public string SecretQuestion { get; set; }
 
+        [ScriptIgnore]
         [StringLength(90, ErrorMessage = "Enter Valid lenghth Secret Answer")]
         [Required(ErrorMessage = "Secret Answer Id is Required")]
         public string SecretAnswer { get; set; }
