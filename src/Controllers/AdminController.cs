@@ -57,8 +57,7 @@ namespace MatchDayLive.Controllers
         // Action to show the Edit page
         public ActionResult EditDetails()
         {
-            string username;
-            username = (string)Session["User"];
+            string username = (string)Session["User"];
             Team team = db.Teams.Find(username);
             return View(team);
         }
@@ -133,12 +132,12 @@ namespace MatchDayLive.Controllers
             var city = Request["City"];
             if(!string.IsNullOrEmpty(city))
             {
-                team = db.Teams.Where(x => x.AccountType.Equals("user") && x.City.Equals(city)).Select(x => x).ToList();
+                team = db.Teams.Where(x => x.AccountType.Equals("user") && x.City.Equals(city)).ToList();
                 return Json(team, JsonRequestBehavior.AllowGet);
             }
             else 
             {
-                team = db.Teams.Where(x => x.AccountType.Equals("user")).Select(x => x).ToList();
+                team = db.Teams.Where(x => x.AccountType.Equals("user")).ToList();
             }
             return Json(team, JsonRequestBehavior.AllowGet);
         }
@@ -182,8 +181,7 @@ namespace MatchDayLive.Controllers
         // Get Action to changing the team picture
         public ActionResult ChangePicture()
         {
-            string username;
-            username = (string)Session["User"];
+            string username = (string)Session["User"];
             Team team = db.Teams.Find(username);
             return View(team);
         }
@@ -191,13 +189,13 @@ namespace MatchDayLive.Controllers
         // Action to show team management
         public ActionResult TeamManagement()
         {
-            return View(db.Teams.Where(x => x.AccountType.Equals("user")).Select(x => x).ToList());
+            return View(db.Teams.Where(x => x.AccountType.Equals("user")).ToList());
         }
 
         // Action to show player search
         public ActionResult searchPlayer()
         {
-            return View(db.Teams.Where(x => x.AccountType.Equals("user")).Select(x => x).ToList());
+            return View(db.Teams.Where(x => x.AccountType.Equals("user")).ToList());
         }
 
         // Action to show team search
@@ -216,8 +214,7 @@ namespace MatchDayLive.Controllers
         [HttpPost]
         public ActionResult ChangePicture(Team t2)
         {
-            string username;
-            username = (string)Session["User"];
+            string username = (string)Session["User"];
             Team team = db.Teams.Find(username);
             if (t2.TeamPicture != null)
             {
