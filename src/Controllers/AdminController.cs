@@ -20,7 +20,7 @@ namespace MatchDayLive.Controllers
             }
         }
 
-        // Action to craete team
+        // Action to create team
         public ActionResult CreateTeam()
         {
             return View();
