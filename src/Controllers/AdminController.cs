@@ -128,18 +128,18 @@ namespace MatchDayLive.Controllers
         //json action
         public JsonResult getTeamData()
         {
-            List<Team> team;
+            List<Team> teams;
             var city = Request["City"];
             if(!string.IsNullOrEmpty(city))
             {
-                team = db.Teams.Where(x => x.AccountType.Equals("user") && x.City.Equals(city)).ToList();
-                return Json(team, JsonRequestBehavior.AllowGet);
+                teams = db.Teams.Where(x => x.AccountType.Equals("user") && x.City.Equals(city)).ToList();
+                return Json(teams, JsonRequestBehavior.AllowGet);
             }
             else 
             {
-                team = db.Teams.Where(x => x.AccountType.Equals("user")).ToList();
+                teams = db.Teams.Where(x => x.AccountType.Equals("user")).ToList();
             }
-            return Json(team, JsonRequestBehavior.AllowGet);
+            return Json(teams, JsonRequestBehavior.AllowGet);
         }
 
         // Action to delete team
@@ -212,11 +212,11 @@ namespace MatchDayLive.Controllers
 
         //Post Action for the team to picture in admin page
         [HttpPost]
-        public ActionResult ChangePicture(Team t2)
+        public ActionResult ChangePicture(Team t)
         {
             string username = (string)Session["User"];
             Team team = db.Teams.Find(username);
-            if (t2.TeamPicture != null)
+            if (t.TeamPicture != null)
             {
             for (int i = 0; i < Request.Files.Count; i++)
             {
@@ -232,7 +232,7 @@ namespace MatchDayLive.Controllers
                 }
                 else
                 {
-                    return View(t2);
+                    return View(t);
                 }
             }
             }
@@ -241,7 +241,7 @@ namespace MatchDayLive.Controllers
                 ModelState.AddModelError("TeamPicture", "Please upload Your Photo");
             }
 
-            return View(t2);
+            return View(t);
         }
 
         public bool isValidFile(HttpPostedFileBase file)
